@@ -32,6 +32,7 @@ namespace Ralvelia {
 	
 	public class RGame {
 		
+		public const int THIS_GAME_ID = 3;
 		public const float SAVE_TIME = 30.0f;
 		public const int UI_LAYER_FIRST = 8;
 		
@@ -59,6 +60,8 @@ namespace Ralvelia {
 			game_state = GameState.GS_GAMEPLAY;
 			sub_state = RSubState.RS_GAMEPLAY;
 			LoadFromDevice();
+			
+			MoreGames.DownloadGameList(THIS_GAME_ID);
 			
 		}
 		
@@ -95,6 +98,8 @@ namespace Ralvelia {
 		}
 		
 		public void Update(){
+			MoreGames.CheckWWW();
+			MoreGames.CheckNewsWWW();
 		}
 		
 		public void Draw(){
