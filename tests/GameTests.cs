@@ -12,14 +12,36 @@ using Xunit;
 public class GameTests {
 
 	public static readonly string DATA = Path.Combine(Path.GetTempPath(), "ralvelia-tests");
+	public static readonly string PROMO = Path.Combine(Path.GetTempPath(), "ralvelia-tests-promo");
 
-	// a device with an empty data folder, then the scene and its Awake
+	// a new player on a device with an empty data folder, then the scene and its Awake
 	public static UnityManager Start(RuntimePlatform platform = RuntimePlatform.Android, int memory = 1024, int width = 1280, float dpi = 320){
 		if(Directory.Exists(DATA)){
 			Directory.Delete(DATA, true);
 		}
 		Host.SetDevice(platform, memory, width, 720, dpi, DATA);
+		Host.PointPromoAt(PROMO);
+		MoreGames.check_time = 0;
+		MoreGames.attempts = 0;
+		MoreGames.MORE_CUR_VERSION = -1;
+		MoreGames.NEWS_CUR_VERSION = -1;
+		MoreGames.news_ready = false;
+		PopupManager.promo_tex = null;
+		PopupManager.SHOW_POPUP = false;
 		return Host.LoadScene().GetComponent<UnityManager>();
+	}
+
+	// what the scripts print while running
+	public static string Output(Action run){
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try{
+			run();
+		}finally{
+			Console.SetOut(console);
+		}
+		return output.ToString();
 	}
 
 	public static RGame Game(UnityManager m){
@@ -28,11 +50,8 @@ public class GameTests {
 
 	[Fact]
 	public void StartSetsUpTheDeviceTheGameAndTwelveLayers(){
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		UnityManager m = Start();
-		Console.SetOut(console);
+		UnityManager m = null;
+		string log = Output(() => m = Start());
 
 		Assert.False(UnityManager.in_editor);
 		Assert.True(UnityManager.TOUCH);
@@ -50,7 +69,7 @@ public class GameTests {
 			Assert.Equal(i>=8, m.render_layer_script[i].ui_layer);
 			Assert.Equal(i==7 || i>=8, m.render_layer_script[i].renderer.material.mainTexture != null);
 		}
-		Assert.Contains("Finished Loading Unity Manager", log.ToString());
+		Assert.Contains("Finished Loading Unity Manager", log);
 	}
 
 	// texture sizes of the placeholders: Textures/ 4, TexturesLo/ 2, TexturesLo/*_c 1
