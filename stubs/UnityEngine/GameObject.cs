@@ -66,9 +66,7 @@ namespace UnityEngine {
 		public Component GetComponent(Type type){ return gameObject.GetComponent(type); }
 	}
 
-	public class Behaviour : Component {}
-
-	public class MonoBehaviour : Behaviour {}
+	public class MonoBehaviour : Component {}
 
 	public class Transform : Component {
 		public Transform parent;
@@ -77,5 +75,5 @@ namespace UnityEngine {
 
 	public class BoxCollider : Component {}
 
-	public class AudioSource : Behaviour {}
+	public class AudioSource : Component {}
 }
