@@ -103,6 +103,6 @@ public static class Host {
 	}
 
 	static void PrintSave(string when){
-		Console.WriteLine("saved "+when+" to "+Ralvelia.RGame.save_filename+": "+File.ReadAllText(Ralvelia.RGame.save_filename).Replace("\n", " "));
+		Console.WriteLine("saved "+when+" to "+RGame.save_filename+": "+File.ReadAllText(RGame.save_filename).Replace("\n", " "));
 	}
 }
