@@ -205,7 +205,8 @@ public class UnityManager : MonoBehaviour {
 		game.Initialize();
 		game.InitAtlasUVs();
 		
-		store_script = new UnityStore(game);
+		store_script = gameObject.AddComponent<UnityStore>();
+		store_script.Init(game);
 		
 		num_render_layers = 12;
 		render_layer = new GameObject[num_render_layers];

@@ -6,7 +6,7 @@ public class UnityStore : MonoBehaviour {
 	
 	private RGame game;
 	
-	public UnityStore(RGame g){
+	public void Init(RGame g){
 		game = g;
 	}
 	

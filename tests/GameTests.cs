@@ -62,7 +62,7 @@ public class GameTests {
 		Assert.NotNull(m.audio_layer_script.audio_source);
 		Assert.Equal(-10, m.camera_script.cam_position.z);
 		Assert.Equal(GameState.GS_GAMEPLAY, Game(m).game_state);
-		Assert.NotNull(m.store_script);
+		Assert.Same(m.store_script, m.GetComponent<UnityStore>());
 		Assert.Equal(12, m.render_layer_script.Length);
 		for(int i=0;i<12;i++){
 			Assert.Same(m.transform, m.render_layer[i].transform.parent);
