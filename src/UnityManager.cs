@@ -214,7 +214,7 @@ public class UnityManager : MonoBehaviour {
 		for (int i=0; i<num_render_layers; i++) {
 			render_layer[i] = new GameObject("RenderLayer"+i);
 			render_layer[i].transform.parent = this.transform;
-			render_layer_script[i] = (UnityRenderLayer)render_layer[i].AddComponent<UnityRenderLayer>();
+			render_layer_script[i] = render_layer[i].AddComponent<UnityRenderLayer>();
 		}
 		
 		game.InitDrawing();
@@ -340,10 +340,7 @@ public class UnityManager : MonoBehaviour {
 	
 	public string Capitalize(string s){
 		
-		string token = s;
-		s = token.ToUpper();
-		
-		return s;
+		return s.ToUpper();
 	}
 	
 	/*
