@@ -314,7 +314,7 @@ public class UnityManager : MonoBehaviour {
 			temp_t = null;
 			System.GC.Collect();
 		}else{
-			// the attrition-ware configurated version...
+			// the compressed version...
 			if(bits16){
 				Texture temp_tex;
 				temp_tex = (Texture)Resources.Load("TexturesLo/"+tex_name+"_c");
